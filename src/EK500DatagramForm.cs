@@ -8,13 +8,10 @@ using System.Text;
 using Lornevia.CommonAndInterfaces.Interop.Object;
 using Lornevia.CommonAndInterfaces.Interop.HelpManagement;
 using Lornevia.CommonAndInterfaces.Interop.ComponentManagement;
-using Lornevia.CommonAndInterfaces.Interop.ComponentCommunication;
 using Lornevia.CommonAndInterfaces.Interop.Parameter2;
 using Lornevia.CommonAndInterfaces.Interop.MmiManagement;
 using Lornevia.CommonAndInterfaces.Interop.RemoteCommandManagement;
-using Lornevia.CommonAndInterfaces.Utility.Parameter.Info;
-using Lornevia.CommonAndInterfaces.Utility.Parameter.Storage;
-using Lornevia.CommonAndInterfaces.Utility.Parameter.Info.Validator;
+using Lornevia.CommonAndInterfaces.Utility;
 using Lornevia.CommonAndInterfaces.Utility.Parameter.Provider;
 using Lornevia.CommonAndInterfaces.Utility.Logging;
 using Lornevia.DataOutputManagement.SounderOutputMgr;
@@ -399,6 +396,34 @@ namespace Lornevia.DataOutputManagement.Output
 
 		}
 		#region IFormControl
+		/// <summary>
+		/// args[0] is the integrator. The services are looked up through it and every parameter
+		/// that NotifyValueChanged routes is subscribed, so the dialog opens showing the stored
+		/// values.
+		/// </summary>
+		public void Initialize(object[] args)
+		{
+			int result;
+			integrator = (IComponentIntegrator)args[0];
+			parameterServer = ServiceLocator.LocateService<IParameterServerDN>(integrator);
+			helpManager = ServiceLocator.LocateService<IHelpMgr>(integrator);
+			sounderOutputManager = ServiceLocator.LocateService<SounderOutputManager>(integrator);
+			string parPath = serverApplicationPrefix + "/SounderOutputManager/EthernetOutput/";
+			parameterServer.Subscribe_r(parPath + "SaveDepthDatagram", this, out saveDepthDatagramCookie, out result);
+			parameterServer.Subscribe_r(parPath + "SaveEchogramDatagram", this, out saveEchogramDatagramCookie, out result);
+			parameterServer.Subscribe_r(parPath + "EchogramSurfaceCount", this, out echogramSurfaceCountCookie, out result);
+			parameterServer.Subscribe_r(parPath + "EchogramBottomCount", this, out echogramBottomCountCookie, out result);
+			parameterServer.Subscribe_r(parPath + "SaveEchoTraceDatagram", this, out saveEchoTraceDatagramCookie, out result);
+			parameterServer.Subscribe_r(parPath + "SaveMotionSensorDatagram", this, out saveMotionSensorDatagramCookie, out result);
+			parameterServer.Subscribe_r(parPath + "SaveNavigationDatagram", this, out saveNavigationDatagramCookie, out result);
+			parameterServer.Subscribe_r(parPath + "SaveParameterDatagram", this, out saveParameterDatagramCookie, out result);
+			parameterServer.Subscribe_r(parPath + "SaveSampleDataAngleDatagram", this, out saveSampleDataAngleDatagramCookie, out result);
+			parameterServer.Subscribe_r(parPath + "SaveSampleDataPowerDatagram", this, out saveSampleDataPowerDatagramCookie, out result);
+			parameterServer.Subscribe_r(parPath + "SaveSampleDataSvDatagram", this, out saveSampleDataSvDatagramCookie, out result);
+			parameterServer.Subscribe_r(parPath + "SaveSampleDataSpDatagram", this, out saveSampleDataSpDatagramCookie, out result);
+			parameterServer.Subscribe_r(parPath + "SaveVesselLogDatagram", this, out saveVesselLogDatagramCookie, out result);
+			parameterServer.Subscribe_r(parPath + "EchogramTVGType", this, out echogramTVGCookie, out result);
+		}
 		// used to create and show the dialog - methodresult is a Windows-error or 0 if OK
 		public uint Activate(int lModeless)
 		{

@@ -321,6 +321,18 @@ namespace Lornevia.DataOutputManagement.Output {
         #region IFormControl Members
 
         /// <summary>
+        /// args[0] is the integrator. The services, the state storage among them, are looked up
+        /// through it and the parameters are subscribed.
+        /// </summary>
+        public void Initialize(object[] args) {
+            integrator = (Lornevia.CommonAndInterfaces.Interop.ComponentManagement.IComponentIntegrator)args[0];
+            parameterServer = Lornevia.CommonAndInterfaces.Utility.ServiceLocator.LocateService<Lornevia.CommonAndInterfaces.Interop.Parameter2.IParameterServerDN>(integrator);
+            stateStorage = Lornevia.CommonAndInterfaces.Utility.ServiceLocator.LocateService<Lornevia.CommonAndInterfaces.Interop.StructuredParameterStorage.IStructuredParameterStorage2>(integrator);
+            helpManager = Lornevia.CommonAndInterfaces.Utility.ServiceLocator.LocateService<Lornevia.CommonAndInterfaces.Interop.HelpManagement.IHelpMgr>(integrator);
+            InitializeParameters(parameterServer);
+        }
+
+        /// <summary>
         /// The dialog is always shown modally, whatever lModeless is. Parameters are terminated
         /// after it closes. Any exception is swallowed, and the method always returns 0.
         /// </summary>
@@ -341,7 +353,7 @@ namespace Lornevia.DataOutputManagement.Output {
             try {
                 // The storage is kept so Activate and Closing can reuse it. The local ParamStg
                 // reads and writes the values.
-                stateStorage = pUnkStateContext as Lornevia.CommonAndInterfaces.Interop.StructuredParameterStorage.IStructuredParameterStorage2;
+                this.stateStorage = pUnkStateContext as Lornevia.CommonAndInterfaces.Interop.StructuredParameterStorage.IStructuredParameterStorage2;
                 Lornevia.CommonAndInterfaces.Utility.ParamStg stateStorage = new Lornevia.CommonAndInterfaces.Utility.ParamStg(pUnkStateContext);
 
                 // Only Left and Top are applied to the window. The current width and height are
@@ -357,7 +369,7 @@ namespace Lornevia.DataOutputManagement.Output {
 
         public void SaveState(object pUnkStateContext, bool bPartialSave, object pIUnkClientsEnum) {
             try {
-                stateStorage = pUnkStateContext as Lornevia.CommonAndInterfaces.Interop.StructuredParameterStorage.IStructuredParameterStorage2;
+                this.stateStorage = pUnkStateContext as Lornevia.CommonAndInterfaces.Interop.StructuredParameterStorage.IStructuredParameterStorage2;
                 Lornevia.CommonAndInterfaces.Utility.ParamStg stateStorage = new Lornevia.CommonAndInterfaces.Utility.ParamStg(pUnkStateContext);
 
                 stateStorage.SetLongValue("Top", Bounds.Top);

@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
+using Lornevia.CommonAndInterfaces.Utility;
 using Lornevia.CommonAndInterfaces.Utility.Parameter.User;
 using Lornevia.CommonAndInterfaces.Interop.ComponentManagement;
 using Lornevia.CommonAndInterfaces.Interop.MmiManagement;
@@ -526,6 +527,22 @@ namespace Lornevia.DataOutputManagement.Output
             // null.
             numericUpDownHACMaxFileSize.Enabled = true;
         }
+
+		/// <summary>
+		/// args[0] is the integrator. The services are looked up through it, then the proxy set and
+		/// the raw file size subscription are opened and the dialog is filled.
+		/// </summary>
+		public void Initialize(object[] args)
+		{
+			integrator = (IComponentIntegrator)args[0];
+			sounderStorageManager = ServiceLocator.LocateService<ISounderStorageManager>(integrator);
+			transceiverManager = ServiceLocator.LocateService<ITransceiverManager>(integrator);
+			parameterServer = ServiceLocator.LocateService<IParameterServerDN>(integrator);
+			helpManager = ServiceLocator.LocateService<IHelpMgr>(integrator);
+			InitializeParameterSet();
+			OpenSubscriptions();
+			UpdateDialog();
+		}
 
 		/// <summary>
 		/// The form is always shown modally, whatever lModeless is. Exceptions are swallowed, and

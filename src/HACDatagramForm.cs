@@ -12,9 +12,9 @@ using Lornevia.CommonAndInterfaces.Interop.Parameter2;
 using Lornevia.CommonAndInterfaces.Interop.RemoteCommandManagement;
 using Lornevia.CommonAndInterfaces.Interop.ComponentManagement;
 using Lornevia.CommonAndInterfaces.Interop.Object;
-using Lornevia.CommonAndInterfaces.Interop.Communication;
 using Lornevia.CommonAndInterfaces.Interop.HelpManagement;
 
+using Lornevia.CommonAndInterfaces.Utility;
 using Lornevia.CommonAndInterfaces.Utility.Logging;
 using Lornevia.DataOutputManagement.SounderOutputMgr;
 
@@ -229,6 +229,27 @@ namespace Lornevia.DataOutputManagement.Output
 
         }
         #endregion
+
+		/// <summary>
+		/// args[0] is the integrator. The services are looked up through it and the six flags and
+		/// SaveHAC are subscribed, so the dialog opens showing the stored values.
+		/// </summary>
+		public void Initialize(object[] args)
+		{
+			int result;
+			integrator = (IComponentIntegrator)args[0];
+			parameterServer = ServiceLocator.LocateService<IParameterServerDN>(integrator);
+			helpManager = ServiceLocator.LocateService<IHelpMgr>(integrator);
+			sounderOutputManager = ServiceLocator.LocateService<SounderOutputManager>(integrator);
+			string basePath = this.serverApplicationPrefix + "/SounderOutputManager/HACOutput/";
+			parameterServer.Subscribe_r(basePath + "SaveEchoTraceDatagram", this, out saveEchoTraceDatagramCookie, out result);
+			parameterServer.Subscribe_r(basePath + "SavePositionTuple", this, out savePositionTupleCookie, out result);
+			parameterServer.Subscribe_r(basePath + "SaveSampleDataAngleDatagram", this, out saveSampleDataAngleDatagramCookie, out result);
+			parameterServer.Subscribe_r(basePath + "SaveSampleDataPowerDatagram", this, out saveSampleDataPowerDatagramCookie, out result);
+			parameterServer.Subscribe_r(basePath + "SaveSampleDataSvDatagram", this, out saveSampleDataSvDatagramCookie, out result);
+			parameterServer.Subscribe_r(basePath + "SaveSampleDataSpDatagram", this, out saveSampleDataSpDatagramCookie, out result);
+			parameterServer.Subscribe_r(this.serverApplicationPrefix + "/SounderStorageManager/SaveHAC", this, out saveHACCookie, out result);
+		}
 
 		/// <summary>
 		/// Activate the form..
