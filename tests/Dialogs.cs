@@ -19,18 +19,22 @@ namespace DataOutputManagement.Tests
 		protected readonly ParameterServer Server = new ParameterServer();
 		protected readonly ComponentIntegrator Integrator;
 		private readonly StringWriter output = new StringWriter();
+		private readonly StringWriter errors = new StringWriter();
 		private readonly TextWriter console = Console.Out;
+		private readonly TextWriter consoleErrors = Console.Error;
 
 		protected Dialogs()
 		{
 			Server.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "parameters.txt"));
 			Integrator = Host.Create(Server);
 			Console.SetOut(output);
+			Console.SetError(errors);
 		}
 
 		public void Dispose()
 		{
 			Console.SetOut(console);
+			Console.SetError(consoleErrors);
 			foreach (Form form in new ArrayList(Application.OpenForms))
 				form.Dispose();
 		}
@@ -41,6 +45,12 @@ namespace DataOutputManagement.Tests
 			string text = output.ToString();
 			output.GetStringBuilder().Clear();
 			return text;
+		}
+
+		/// <summary>What the dialogs logged so far.</summary>
+		protected string Errors()
+		{
+			return errors.ToString();
 		}
 
 		protected object Value(string path)
