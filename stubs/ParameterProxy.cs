@@ -134,7 +134,7 @@ namespace Lornevia.CommonAndInterfaces.Utility.Parameter.User
 		public delegate void StateChangeEventHandler(object sender, EventArgs e);
 		public delegate void ParameterChangeEventHandler(object sender, ParameterChangeEventArgs args);
 
-		/// <summary>Raised when a value arrives, changes locally or is accepted.</summary>
+		/// <summary>Raised when a value arrives or changes locally.</summary>
 		public event StateChangeEventHandler StateChanged;
 		/// <summary>Raised for each value that arrives from the server.</summary>
 		public event ParameterChangeEventHandler ParameterChanged;
@@ -232,7 +232,6 @@ namespace Lornevia.CommonAndInterfaces.Utility.Parameter.User
 				if (proxy.Changed)
 					Write(proxy);
 			}
-			OnStateChanged();
 		}
 
 		internal void Write(ParameterProxy proxy)

@@ -67,6 +67,7 @@ namespace DataOutputManagement.Tests
 			Server.SetParameter_r(path, value, out result);
 		}
 
+		/// <summary>A private field of the dialog, or else its control of that name.</summary>
 		protected static T Field<T>(object owner, string name)
 		{
 			for (Type type = owner.GetType(); type != null; type = type.BaseType)
@@ -75,7 +76,7 @@ namespace DataOutputManagement.Tests
 				if (field != null)
 					return (T)field.GetValue(owner);
 			}
-			throw new MissingFieldException(owner.GetType().Name, name);
+			return (T)(object)((Control)owner).Controls.Find(name, true)[0];
 		}
 
 		protected static void Click(object form, string button)
