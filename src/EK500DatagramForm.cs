@@ -469,7 +469,7 @@ namespace Lornevia.DataOutputManagement.Output
 		{
 			try
 			{
-				// All cookies start at 0 until a SetParameter_r call fills them. Until then, a
+				// All cookies start at 0 until Initialize or SetParameter_r fills them. Until then, a
 				// notification whose cookie equals one of them stops at the first branch in this
 				// chain that tests that value. Range cookies are matched here so they are not
 				// logged as unknown.

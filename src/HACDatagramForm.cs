@@ -299,7 +299,7 @@ namespace Lornevia.DataOutputManagement.Output
 		}
 
 		/// <summary>
-		/// Cookies hold 0 until SetParameters has run, so a callback with cookie 0 matches the
+		/// Cookies hold 0 until Initialize or SetParameters has run, so a callback with cookie 0 matches the
 		/// first test, the echo-trace one. The tests run in order and only the first match is
 		/// applied.
 		/// </summary>
@@ -380,8 +380,8 @@ namespace Lornevia.DataOutputManagement.Output
                     // "Local/SounderOutputManager/HACOutput/SaveEchoTraceDatagram".
                     // NotifyActiveSourceChanged replaces the leading part.
                     string basePath = this.serverApplicationPrefix + "/SounderOutputManager/HACOutput/";
-                    // Each call hands its cookie by ref, so the values NotifyValueChanged compares
-                    // against are only set once this has run. The calls share one dummy whose
+                    // Each call hands its cookie by ref; a cookie that Initialize has not set is set
+                    // here. The calls share one dummy whose
                     // value is ignored.
                     this.parameterServer.SetParameter_r((basePath + "SaveEchoTraceDatagram"), this.checkBoxEchoTrace.Checked, new UnknownWrapper(this),
                         ref saveEchoTraceDatagramCookie, ref dummy);
