@@ -69,7 +69,7 @@ namespace StandInHost
 			}
 		}
 
-		public static object ParseValue(string text)
+		private static object ParseValue(string text)
 		{
 			int whole;
 			double real;

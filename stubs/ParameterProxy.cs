@@ -128,7 +128,6 @@ namespace Lornevia.CommonAndInterfaces.Utility.Parameter.User
 	{
 		public class ParameterChangeEventArgs : EventArgs
 		{
-			public ParameterProxy parameter;
 		}
 
 		public delegate void StateChangeEventHandler(object sender, EventArgs e);
@@ -267,7 +266,7 @@ namespace Lornevia.CommonAndInterfaces.Utility.Parameter.User
 				return;
 			proxy.Deliver(vPar, accepting ? ParameterProxy.ChangeType.LocalChange : ParameterProxy.ChangeType.SUBSCRIPTION);
 			if (ParameterChanged != null)
-				ParameterChanged(this, new ParameterChangeEventArgs { parameter = proxy });
+				ParameterChanged(this, new ParameterChangeEventArgs());
 			OnStateChanged();
 		}
 
