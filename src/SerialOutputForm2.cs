@@ -35,7 +35,7 @@ namespace Lornevia.DataOutputManagement.Output
 		private GlacialComponents.Controls.GlacialList glacialList1;
 		/// <summary>
 		/// These lists stay null until their parameter first arrives; rows created before then keep
-		/// only "None" in their combos.
+		/// only "None" in their combos until it arrives.
 		/// </summary>
 		private string[] availablePortsList	= null;
 		private string[] availableChannelList = null;
@@ -243,8 +243,9 @@ namespace Lornevia.DataOutputManagement.Output
 				// For row "00" this gives "SounderOutputManager/DepthOutput/00/".
 				string output = "SounderOutputManager/DepthOutput/" + item.Text + "/";
 				// selPort is set only when the "Port" parameter for this row is routed in through
-				// LineOutputParameterChanged.
-				owner.PortSetupForm(selPort.GetValue(), output);
+				// LineOutputParameterChanged. A row without it, or without a stored port, has no
+				// port and passes "None".
+				owner.PortSetupForm(selPort != null && selPort.GetValue() != null ? selPort.GetValue() : "None", output);
 			}
 
 			private void comboBoxTelegram_SelectedIndexChanged(object sender, System.EventArgs e)
@@ -323,6 +324,9 @@ namespace Lornevia.DataOutputManagement.Output
 					comboBoxPortSelection.Items.Add("None");
 					foreach (string st1 in this.availablePortsList)
 						comboBoxPortSelection.Items.Add(st1);
+					// The rebuild clears the selection, so the stored port is selected again.
+					if (selPort != null)
+						LineOutputParameterChanged(selPort);
 				}
 			}
 
@@ -334,6 +338,9 @@ namespace Lornevia.DataOutputManagement.Output
 					comboBoxTelegram.Items.Add("None");
 					foreach (string st1 in telegramList)
 						comboBoxTelegram.Items.Add(st1);
+					// The rebuild clears the selection, so the stored telegram is selected again.
+					if (selTelegram != null)
+						LineOutputParameterChanged(selTelegram);
 				}
 			}
 
@@ -378,12 +385,13 @@ namespace Lornevia.DataOutputManagement.Output
 					if( lop.parameterName == "DepthTelegramFormat")
 					{
 						selTelegram = lop;
-						// This combo has no Count guard: with only "None" present, a miss still
-						// gives a valid index 0.
 						int pos = comboBoxTelegram.FindString(lop.GetValue());
-						if( pos == -1) 
-							pos = 0;
-						comboBoxTelegram.SelectedIndex = pos;
+						if (comboBoxTelegram.Items.Count > 1)   // Default index must be kept
+						{
+							if( pos == -1) 
+								pos = 0;
+							comboBoxTelegram.SelectedIndex = pos;
+						}
 						return;
 					}
 					if( lop.parameterName == "TalkerID")
@@ -602,6 +610,9 @@ namespace Lornevia.DataOutputManagement.Output
 		{
 			try
 			{
+				// The line output set exists before LineOutputs arrives, so Add, OK and Apply have a
+				// set to use when the list is empty or never arrives.
+				paramSetLineOutputData = new Lornevia.CommonAndInterfaces.Utility.Parameter.User.ParameterProxySet(ParameterServer);
 				paramSet = new Lornevia.CommonAndInterfaces.Utility.Parameter.User.ParameterProxySet(ParameterServer);
 				paramSet.Add(supportedTelegrams.Initialize("SounderOutputManager/DepthOutput/SupportedTelegrams"));
 				paramSet.Add(channels.Initialize("TransceiverMgr/Channels"));
@@ -623,12 +634,10 @@ namespace Lornevia.DataOutputManagement.Output
 		}
 		protected override void ReleaseServices()
 		{
+			paramSet.Terminate();
+			paramSetLineOutputData.Terminate();
 		}
 
-		/// <summary>
-		/// paramSetLineOutputData exists only after LineOutputs has arrived, or a remove-type
-		/// change to it.
-		/// </summary>
 		protected override bool AcceptChanges()
 		{
 			paramSet.AcceptChanges();
@@ -667,7 +676,7 @@ namespace Lornevia.DataOutputManagement.Output
 			}
 			if (args.changeType == ParameterProxy.ChangeType.remove)
 			{
-				// A remove-type change still creates the set, so buttonAdd has a set to add to.
+				// The set made in AcquireServices is kept, so buttonAdd has a set to add to.
 				if( paramSetLineOutputData == null)
 				{
 					paramSetLineOutputData = new Lornevia.CommonAndInterfaces.Utility.Parameter.User.ParameterProxySet(ParameterServer);
@@ -687,11 +696,13 @@ namespace Lornevia.DataOutputManagement.Output
 				}
 				else
 				{
-					// The previous set is terminated before it is replaced. Only the new set
-					// receives parameter changes.
+					// The previous set is terminated before it is replaced, and its rows are
+					// dropped. Only the new set receives parameter changes.
 					paramSetLineOutputData.Terminate();
 					paramSetLineOutputData = null;
 					paramSetLineOutputData = new Lornevia.CommonAndInterfaces.Utility.Parameter.User.ParameterProxySet(ParameterServer);
+					glacialList1.Items.Clear();
+					transmitObjects.Clear();
 				}
 				foreach (string st in list)
 				{
@@ -736,9 +747,12 @@ namespace Lornevia.DataOutputManagement.Output
 		{
 			if (args.parameterValue == null)
 				return;
-			// Telegrams are ';'-separated, unlike ports, which are ','-separated. Only rows
-			// created after this point receive the list.
+			// Telegrams are ';'-separated, unlike ports, which are ','-separated.
 			this.supportedTelegramList = args.parameterValue.ToString().Split(';');
+			foreach (OutputSetupInfo os in transmitObjects)
+			{
+				os.SupportedTelegrams(this.supportedTelegramList);
+			}
 		}
 
 		public void AvailablePortsChanged(object sender, ParameterProxy.ValueChangeEventArgs args)

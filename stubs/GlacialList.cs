@@ -157,6 +157,12 @@ namespace GlacialComponents.Controls
 			list.LayoutRows();
 		}
 
+		public void Clear()
+		{
+			foreach (GLItem item in new ArrayList(items))
+				Remove(item);
+		}
+
 		public IEnumerator GetEnumerator()
 		{
 			return items.GetEnumerator();

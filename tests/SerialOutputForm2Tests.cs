@@ -1,6 +1,7 @@
 using System.Reflection;
 using System.Windows.Forms;
 using GlacialComponents.Controls;
+using Lornevia.CommonAndInterfaces.Utility.Parameter.User;
 using Lornevia.DataOutputManagement.Output;
 using Lornevia.SensorIoManagement.PortSetup;
 using Xunit;
@@ -19,6 +20,11 @@ namespace DataOutputManagement.Tests
 		private static Control Cell(Form form, int row, int column)
 		{
 			return Row(form, row).SubItems[column].Control;
+		}
+
+		private static ParameterProxy.ValueChangeEventArgs Arrived(string value)
+		{
+			return new ParameterProxy.ValueChangeEventArgs { parameterValue = value };
 		}
 
 		[Fact]
@@ -81,6 +87,39 @@ namespace DataOutputManagement.Tests
 			Assert.Equal("00", Value(Depth + "LineOutputs"));
 			Click(form, "ButtonOk");
 			Assert.Equal("SD", Value(Depth + "00/TalkerID"));
+		}
+
+		[Fact]
+		public void ListsThatArriveAgainOrAfterTheRowsReachTheRows()
+		{
+			Set(Depth + "SupportedTelegrams", null);
+			SerialOutputForm2 form = Open<SerialOutputForm2>();
+			form.SupportedTelegramsReceived(null, Arrived("DBS;DBT;EK500"));
+			Assert.Equal(4, ((ComboBox)Cell(form, 0, 2)).Items.Count);
+			Assert.Equal("DBT", ((ComboBox)Cell(form, 0, 2)).SelectedItem);
+			form.AvailablePortsChanged(null, Arrived("Serial1,Serial2,Lan1"));
+			Assert.Equal("Serial1", ((ComboBox)Cell(form, 0, 0)).SelectedItem);
+
+			form.AvailableLineOutputs(null, Arrived("00;01"));
+			Assert.Equal(2, Field<GlacialList>(form, "glacialList1").Items.Count);
+			Assert.Equal("Lan1", ((ComboBox)Cell(form, 1, 0)).SelectedItem);
+			Click(form, "ButtonOk");
+			Assert.Equal("DBT", Value(Depth + "00/DepthTelegramFormat"));
+			Assert.Equal("Lan1", Value(Depth + "01/Port"));
+		}
+
+		[Fact]
+		public void AddSetupAndOkWorkWithoutLineOutputsAndPorts()
+		{
+			Set(Depth + "LineOutputs", null);
+			Set("Local/SensorIOControl/HWPortManager/AvailablePorts", null);
+			SerialOutputForm2 form = Open<SerialOutputForm2>();
+			Click(form, "buttonAdd");
+			Assert.Equal("00", Value(Depth + "LineOutputs"));
+			Assert.Contains("Invalid Port", WhileModal(() => ((Button)Cell(form, 0, 1)).PerformClick(), shown => MessageText(shown)));
+			Click(form, "ButtonOk");
+			Assert.Equal("SD", Value(Depth + "00/TalkerID"));
+			Assert.False(form.Visible);
 		}
 
 		[Fact]
