@@ -437,8 +437,8 @@ namespace Lornevia.DataOutputManagement.Output
 				StringBuilder msg = new StringBuilder("BI500Output form fails in Activate: ");
 				msg.Append(exc);
 				MsgLog.LogDebugMessage(msg.ToString());
+				return (uint)Marshal.GetHRForException(exc);
 			}
-			// Always returns 0; a failure is only written to the debug log.
 			return 0;
 		}
 		#endregion

@@ -217,7 +217,7 @@ namespace Lornevia.DataOutputManagement.Output {
             // 
             resources.ApplyResources(this.numericUpDownRemotePort, "numericUpDownRemotePort");
             this.numericUpDownRemotePort.Maximum = new decimal(new int[] {
-            65355,
+            65535,
             0,
             0,
             0});
@@ -334,7 +334,7 @@ namespace Lornevia.DataOutputManagement.Output {
 
         /// <summary>
         /// The dialog is always shown modally, whatever lModeless is. Parameters are terminated
-        /// after it closes. Any exception is swallowed, and the method always returns 0.
+        /// after it closes. An exception is returned as its HRESULT, and 0 means success.
         /// </summary>
         public uint Activate(int lModeless) {
             try {
@@ -345,7 +345,9 @@ namespace Lornevia.DataOutputManagement.Output {
 
                 TerminateParameters();
             }
-            catch (Exception) { }
+            catch (Exception e) {
+                return (uint)Marshal.GetHRForException(e);
+            }
             return 0;
         }
 
@@ -438,9 +440,10 @@ namespace Lornevia.DataOutputManagement.Output {
          * Parameter event handlers
          * -------------------------------------------*/
         public void AvailableIPAddressesChanged(object sender, Lornevia.CommonAndInterfaces.Utility.Parameter.User.ParameterProxy.ValueChangeEventArgs args) {
-            // The value is a comma-separated list. Each entry is appended to the combo exactly as
+            // The value is a comma-separated list. The combo is refilled with each entry exactly as
             // split, without trimming.
             String[] ipAddresses = args.parameterValue.ToString().Split(',');
+            comboBoxLocalIP.Items.Clear();
             foreach (String ip in ipAddresses) {
                 comboBoxLocalIP.Items.Add(ip);
             }
@@ -557,6 +560,7 @@ namespace Lornevia.DataOutputManagement.Output {
             ek500DatagramForm.NotifyActiveSourceChanged(serverApplicationPrefix);
             ek500DatagramForm.Initialize(args);
             ek500DatagramForm.ShowDialog();
+            ek500DatagramForm.Dispose();
         }
 
         /// <summary>

@@ -480,13 +480,15 @@ namespace Lornevia.DataOutputManagement.Output
         /// <param name="bstrServerApplication">Server prefix string</param>
         public void NotifyActiveSourceChanged(string bstrServerApplication)
         {
-            // The proxy set is resubscribed only when the source actually changes, so repeated
-            // notifications with the same prefix cost nothing.
+            // The proxy set and the raw file size are resubscribed only when the source actually
+            // changes, so repeated notifications with the same prefix cost nothing.
             if (serverApplicationPrefix != bstrServerApplication)
             {
+                CloseSubscriptions();
                 serverApplicationPrefix = bstrServerApplication;
                 _parameterProxySet.Unsubscribe();
                 _parameterProxySet.Subscribe(serverApplicationPrefix);
+                OpenSubscriptions();
             }
         }
 
@@ -545,8 +547,8 @@ namespace Lornevia.DataOutputManagement.Output
 		}
 
 		/// <summary>
-		/// The form is always shown modally, whatever lModeless is. Exceptions are swallowed, and
-		/// the method always returns 0.
+		/// The form is always shown modally, whatever lModeless is. An exception is returned as its
+		/// HRESULT, and 0 means success.
 		/// </summary>
 		public uint Activate( int lModeless )
 		{
@@ -554,8 +556,9 @@ namespace Lornevia.DataOutputManagement.Output
 			{
 				this.ShowDialog();
 			}
-			catch( System.Exception )
+			catch( System.Exception exc )
 			{
+				return (uint)Marshal.GetHRForException(exc);
 			}
 			return 0;
 		}
@@ -675,8 +678,9 @@ namespace Lornevia.DataOutputManagement.Output
 
                 this.buttonBrowseDirectory.Enabled = RawFilePathEnabled;
 			}
-            catch (Exception)
+            catch (Exception ex)
 			{
+                MsgLog.LogDebugMessage(ex.ToString());
             }
 		}
 
@@ -753,8 +757,10 @@ namespace Lornevia.DataOutputManagement.Output
 				// cookie is not used.
 				parameterServer.Subscribe_r(stprNode, this, out rawFileSizeCookie, out dummyCookie);
 			}
-			catch( System.Exception)
-			{}
+			catch( System.Exception ex)
+			{
+				MsgLog.LogDebugMessage(ex.ToString());
+			}
 		}
 		//===========================================================================
 		private void CloseSubscriptions()
@@ -795,6 +801,7 @@ namespace Lornevia.DataOutputManagement.Output
                 this.textBoxDirectory.Text = Path;
             
             }
+            rawdataPathBrows.Dispose();
             
         }
 
@@ -822,6 +829,7 @@ namespace Lornevia.DataOutputManagement.Output
             dukb.NotifyActiveSourceChanged(serverApplicationPrefix);
             dukb.Initialize(args);
             dukb.ShowDialog();
+            dukb.Dispose();
         }
         //===========================================================================
         private void buttonHACDatagram_Click(object sender, System.EventArgs e)
@@ -833,6 +841,7 @@ namespace Lornevia.DataOutputManagement.Output
             dukb.NotifyActiveSourceChanged(serverApplicationPrefix);
             dukb.Initialize(args);
             dukb.ShowDialog();
+            dukb.Dispose();
         }
         //===========================================================================
         private void buttonHelp_Click(object sender, System.EventArgs e)

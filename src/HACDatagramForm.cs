@@ -258,8 +258,8 @@ namespace Lornevia.DataOutputManagement.Output
 		{
 			try
 			{
-                // Always modal, whatever lModeless holds. Exceptions are logged and the return
-                // value is 0 either way.
+                // Always modal, whatever lModeless holds. An exception is logged and returned as
+                // its HRESULT.
                 this.ShowDialog();
 			}
 			catch(Exception e)
@@ -267,6 +267,7 @@ namespace Lornevia.DataOutputManagement.Output
                 StringBuilder msg = new StringBuilder("HAC Datagram form fails in Activate: ");
                 msg.Append(e);
                 MsgLog.LogDebugMessage(msg.ToString());
+                return (uint)Marshal.GetHRForException(e);
 			}
 
 		    return(0);

@@ -344,9 +344,9 @@ namespace Lornevia.DataOutputManagement.Output
                 if (s.StartsWith("Serial") || s.StartsWith("Lan"))
                 {
                     int i = s.LastIndexOf(' ');
-                    // The last space has to come after the prefix. When there is no space, or the
-                    // space is too early, the label is returned untranslated.
-                    if ( i > 4 )
+                    // The last space has to come after the prefix, "Lan" being the shorter one. When
+                    // there is no space, the label is returned untranslated.
+                    if ( i > 2 )
                     {
                         string tmp = s.Substring(i);
                         if( s.StartsWith("Serial") )
@@ -425,7 +425,7 @@ namespace Lornevia.DataOutputManagement.Output
         private void lineOutputs_ValueChangeEvent(object sender, ParameterProxy.ValueChangeEventArgs args)
         {
             if(args.parameterValue == null) return;
-            string[] availableLineOutputs = args.parameterValue.ToString().Split(new char[] { ';' });
+            string[] availableLineOutputs = args.parameterValue.ToString().Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
 
             Parent.Dispatcher.BeginInvoke(
                 System.Windows.Threading.DispatcherPriority.Input,
@@ -449,8 +449,7 @@ namespace Lornevia.DataOutputManagement.Output
         /// </summary>
         private void RefreshLineOutputs(string[] availableLineOutputs)
         {
-            // Split never returns an empty array, so an empty value arrives as one empty id, not
-            // as an empty list.
+            // The split drops empty ids, so an empty value arrives as an empty list.
             if(availableLineOutputs != null && availableLineOutputs.Length > 0)
             {
                 var newList = new ObservableCollection<PortOutputInfo>();
