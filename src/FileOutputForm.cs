@@ -519,11 +519,10 @@ namespace Lornevia.DataOutputManagement.Output
             {
                 // The unboxing cast needs a boxed int. Any other type throws InvalidCastException
                 // here.
-                var interimMaxFileSize= (int)args.parameterValue;
                 // Integer division truncates to whole megabytes, so 52428800 bytes shows as 50 and
                 // 52953088 bytes (50.5 MB) also shows as 50. Setting Value raises ValueChanged,
                 // which writes the shown value back to the proxy in bytes.
-                numericUpDownHACMaxFileSize.Value = interimMaxFileSize / MegaByte;
+                numericUpDownHACMaxFileSize.Value = (int)args.parameterValue / MegaByte;
             }
             // The control is enabled once the server has reported, even when the reported value is
             // null.
@@ -787,18 +786,15 @@ namespace Lornevia.DataOutputManagement.Output
         /// </summary>
         private void OnTabChanged(object sender, System.EventArgs e)
         {
-            string tabName = (tabControl1.SelectedTab.Name);
         }
         //===========================================================================
         private void buttonBrowseDirectory_Click(object sender, System.EventArgs e)
         {
-            String Path = null;
             FolderBrowserDialog rawdataPathBrows = new FolderBrowserDialog();
             rawdataPathBrows.SelectedPath = this.textBoxDirectory.Text;
             if (rawdataPathBrows.ShowDialog() == DialogResult.OK)
             {
-                Path = rawdataPathBrows.SelectedPath;
-                this.textBoxDirectory.Text = Path;
+                this.textBoxDirectory.Text = rawdataPathBrows.SelectedPath;
             
             }
             rawdataPathBrows.Dispose();
@@ -823,25 +819,25 @@ namespace Lornevia.DataOutputManagement.Output
         private void buttonEK500Datagram_Click(object sender, System.EventArgs e)
         {
             object[] args = new object[] { integrator };
-            EK500DatagramForm dukb = new EK500DatagramForm();
+            EK500DatagramForm ek500DatagramForm = new EK500DatagramForm();
             // The child form gets the same source prefix before it is initialized with the
             // integrator.
-            dukb.NotifyActiveSourceChanged(serverApplicationPrefix);
-            dukb.Initialize(args);
-            dukb.ShowDialog();
-            dukb.Dispose();
+            ek500DatagramForm.NotifyActiveSourceChanged(serverApplicationPrefix);
+            ek500DatagramForm.Initialize(args);
+            ek500DatagramForm.ShowDialog();
+            ek500DatagramForm.Dispose();
         }
         //===========================================================================
         private void buttonHACDatagram_Click(object sender, System.EventArgs e)
         {
             object[] args = new object[] { integrator};
-            HACDatagramForm dukb = new HACDatagramForm();
+            HACDatagramForm hacDatagramForm = new HACDatagramForm();
             // The child form gets the same source prefix before it is initialized with the
             // integrator.
-            dukb.NotifyActiveSourceChanged(serverApplicationPrefix);
-            dukb.Initialize(args);
-            dukb.ShowDialog();
-            dukb.Dispose();
+            hacDatagramForm.NotifyActiveSourceChanged(serverApplicationPrefix);
+            hacDatagramForm.Initialize(args);
+            hacDatagramForm.ShowDialog();
+            hacDatagramForm.Dispose();
         }
         //===========================================================================
         private void buttonHelp_Click(object sender, System.EventArgs e)
