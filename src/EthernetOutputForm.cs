@@ -355,15 +355,15 @@ namespace Lornevia.DataOutputManagement.Output {
             try {
                 // The storage is kept so Activate and Closing can reuse it. The local ParamStg
                 // reads and writes the values.
-                this.stateStorage = pUnkStateContext as Lornevia.CommonAndInterfaces.Interop.StructuredParameterStorage.IStructuredParameterStorage2;
-                Lornevia.CommonAndInterfaces.Utility.ParamStg stateStorage = new Lornevia.CommonAndInterfaces.Utility.ParamStg(pUnkStateContext);
+                stateStorage = pUnkStateContext as Lornevia.CommonAndInterfaces.Interop.StructuredParameterStorage.IStructuredParameterStorage2;
+                Lornevia.CommonAndInterfaces.Utility.ParamStg paramStg = new Lornevia.CommonAndInterfaces.Utility.ParamStg(pUnkStateContext);
 
                 // Only Left and Top are applied to the window. The current width and height are
                 // kept.
-                int top = stateStorage.GetLongValue("Top", Bounds.Top);
-                int left = stateStorage.GetLongValue("Left", Bounds.Left);
-                int height = stateStorage.GetLongValue("Height", Bounds.Height);
-                int width = stateStorage.GetLongValue("Width", Bounds.Width);
+                int top = paramStg.GetLongValue("Top", Bounds.Top);
+                int left = paramStg.GetLongValue("Left", Bounds.Left);
+                int height = paramStg.GetLongValue("Height", Bounds.Height);
+                int width = paramStg.GetLongValue("Width", Bounds.Width);
                 SetBounds(left, top, Bounds.Width, Bounds.Height);
             }
             catch (Exception) { }
@@ -371,13 +371,13 @@ namespace Lornevia.DataOutputManagement.Output {
 
         public void SaveState(object pUnkStateContext, bool bPartialSave, object pIUnkClientsEnum) {
             try {
-                this.stateStorage = pUnkStateContext as Lornevia.CommonAndInterfaces.Interop.StructuredParameterStorage.IStructuredParameterStorage2;
-                Lornevia.CommonAndInterfaces.Utility.ParamStg stateStorage = new Lornevia.CommonAndInterfaces.Utility.ParamStg(pUnkStateContext);
+                stateStorage = pUnkStateContext as Lornevia.CommonAndInterfaces.Interop.StructuredParameterStorage.IStructuredParameterStorage2;
+                Lornevia.CommonAndInterfaces.Utility.ParamStg paramStg = new Lornevia.CommonAndInterfaces.Utility.ParamStg(pUnkStateContext);
 
-                stateStorage.SetLongValue("Top", Bounds.Top);
-                stateStorage.SetLongValue("Left", Bounds.Left);
-                stateStorage.SetLongValue("Height", Bounds.Height);
-                stateStorage.SetLongValue("Width", Bounds.Width);
+                paramStg.SetLongValue("Top", Bounds.Top);
+                paramStg.SetLongValue("Left", Bounds.Left);
+                paramStg.SetLongValue("Height", Bounds.Height);
+                paramStg.SetLongValue("Width", Bounds.Width);
             }
             catch (Exception) { }
         }
@@ -423,7 +423,7 @@ namespace Lornevia.DataOutputManagement.Output {
             this.helpManager = null;
         }
 
-        private void GetIPValue() {
+        private void SetRemoteIPValue() {
             String ipValue;
             ipValue = numericUpDownTargetMask1.Value.ToString();
             ipValue += ".";
@@ -515,7 +515,7 @@ namespace Lornevia.DataOutputManagement.Output {
             
             // When no help manager is set, the Help button does nothing.
             if (this.helpManager != null) {
-                this.helpManager.ShowHelp((object) this, "xxx_ethernet_output.html");
+                this.helpManager.ShowHelp(this, "xxx_ethernet_output.html");
             }
         }
 
@@ -529,26 +529,26 @@ namespace Lornevia.DataOutputManagement.Output {
         /// </summary>
         private void numericUpDownTargetMask1_ValueChanged(object sender, System.EventArgs e) {
             if (this.numericUpDownTargetMask1.Focused)
-                GetIPValue();
+                SetRemoteIPValue();
         }
 
         private void numericUpDownTargetMask2_ValueChanged(object sender, System.EventArgs e) {
             if (this.numericUpDownTargetMask2.Focused)
-                GetIPValue();
+                SetRemoteIPValue();
         }
 
         private void numericUpDownTargetMask3_ValueChanged(object sender, System.EventArgs e) {
             if (this.numericUpDownTargetMask3.Focused)
-                GetIPValue();
+                SetRemoteIPValue();
         }
 
         private void numericUpDownTargetMask4_ValueChanged(object sender, System.EventArgs e) {
             if (this.numericUpDownTargetMask4.Focused)
-                GetIPValue();
+                SetRemoteIPValue();
         }
 
         private void ipUpDownLostFocus(object sender, System.EventArgs e) {
-            GetIPValue();
+            SetRemoteIPValue();
         }
 
         private void buttonEK500Datagram_Click(object sender, System.EventArgs e) {
