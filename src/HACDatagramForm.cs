@@ -444,22 +444,22 @@ namespace Lornevia.DataOutputManagement.Output
 
         private void buttonSurfaceRange_Click(object sender, System.EventArgs e)
         {
-            object o;
-            ArrayList al;
+            object unk;
+            ArrayList subs;
 
             try
             {
                 rangeDialogType = 0;
 
-                this.sounderOutputManager.EnumSubObjects(out o);
+                this.sounderOutputManager.EnumSubObjects(out unk);
 
-                al = o as ArrayList;
+                subs = unk as ArrayList;
 
-                foreach (object msg in al)
+                foreach (object obj in subs)
                 {
-                    IObjectInfo o1 = msg as IObjectInfo;
+                    IObjectInfo info = obj as IObjectInfo;
 
-                    if (o1.Name == "HACOutput") // Only one HAC output
+                    if (info.Name == "HACOutput") // Only one HAC output
                     {
                         Type type;
                         IFormControl rangeDialog;
@@ -471,7 +471,7 @@ namespace Lornevia.DataOutputManagement.Output
                         param = new object[3];
                         param[0] = integrator;
                         param[1] = this;
-                        param[2] = msg;
+                        param[2] = obj;
                         rangeDialog.Initialize(param);
                         rangeDialog.Activate(1);
                     }
@@ -487,20 +487,20 @@ namespace Lornevia.DataOutputManagement.Output
 
         private void buttonEchoTraceSetup_Click(object sender, System.EventArgs e)
         {
-            object o;
-            ArrayList al;
+            object unk;
+            ArrayList subs;
 
             try
             {
-                this.sounderOutputManager.EnumSubObjects(out o);
+                this.sounderOutputManager.EnumSubObjects(out unk);
 
-                al = o as ArrayList;
+                subs = unk as ArrayList;
 
-                foreach (object msg in al)
+                foreach (object obj in subs)
                 {
-                    IObjectInfo o1 = msg as IObjectInfo;
+                    IObjectInfo info = obj as IObjectInfo;
 
-                    if (o1.Name == "HACOutput") // Only one HAC output
+                    if (info.Name == "HACOutput") // Only one HAC output
                     {
                         Type type;
                         IFormControl echoTraceDialog;
@@ -513,7 +513,7 @@ namespace Lornevia.DataOutputManagement.Output
                         // the integrator and the matched object.
                         param = new object[2];
                         param[0] = integrator;
-                        param[1] = msg;
+                        param[1] = obj;
                         echoTraceDialog.Initialize(param);
                         // Activate(1) is passed to the child dialog, which runs its own modeless
                         // handling.
@@ -542,28 +542,28 @@ namespace Lornevia.DataOutputManagement.Output
 
         private void buttonRange_Click(object sender, System.EventArgs e)
         {
-            object o;
-            ArrayList al;
+            object unk;
+            ArrayList subs;
             
             try
             {
                 // Reset before the range dialog opens so GetParameter reports type 0 to it.
                 rangeDialogType = 0;
 
-                this.sounderOutputManager.EnumSubObjects(out o);
+                this.sounderOutputManager.EnumSubObjects(out unk);
 
-                // If the result is not an ArrayList, al is null and the foreach throws. The catch
+                // If the result is not an ArrayList, subs is null and the foreach throws. The catch
                 // below logs it.
-                al = o as ArrayList;
+                subs = unk as ArrayList;
 
-                foreach(object msg in al)
+                foreach(object obj in subs)
                 {
                     // An entry that is not an IObjectInfo gives null here, and reading Name
                     // throws.
-                    IObjectInfo o1 = msg as IObjectInfo;
+                    IObjectInfo info = obj as IObjectInfo;
                     
                     // A dialog is opened for every entry with this name, not just the first.
-                    if (o1.Name == "HACOutput") // Only one HAC output
+                    if (info.Name == "HACOutput") // Only one HAC output
                     {
                         Type type;
                         IFormControl rangeDialog;
@@ -577,7 +577,7 @@ namespace Lornevia.DataOutputManagement.Output
                         param = new object[3];
                         param[0] = integrator;
                         param[1] = this;
-                        param[2] = msg;
+                        param[2] = obj;
                         rangeDialog.Initialize(param);
                         rangeDialog.Activate(1);
                     }
