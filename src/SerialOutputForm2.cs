@@ -81,10 +81,10 @@ namespace Lornevia.DataOutputManagement.Output
 			LineOutputParameter					selTelegram = null;
 			LineOutputParameter					selTalkerId = null;
 
-			public OutputSetupInfo(GLItem i, SerialOutputForm2 o, int speciesPurpose)
+			public OutputSetupInfo(GLItem listItem, SerialOutputForm2 form, int speciesPurpose)
 			{
-				item            = i;
-				owner           = o;
+				item            = listItem;
+				owner           = form;
 
 				comboBoxPortSelection = new System.Windows.Forms.ComboBox();
 				comboBoxPortSelection.Items.AddRange(new object[] {"None"});
@@ -255,7 +255,7 @@ namespace Lornevia.DataOutputManagement.Output
 					selTelegram.SetValue((string)comboBoxTelegram.SelectedItem);
 					// "None" has four characters, so clearing the telegram also disables the
 					// talker ID.
-					textBoxTalkerId.Enabled = (selTelegram.GetValue().ToString().Length == 3);
+					textBoxTalkerId.Enabled = (selTelegram.GetValue().Length == 3);
 				}
 				this.owner.NotifyConfigurationChanged(this);
 			}
@@ -350,7 +350,7 @@ namespace Lornevia.DataOutputManagement.Output
 				{
 					// Every row receives every parameter, so each row keeps only those for its own
 					// output id.
-					if( (string)(lop.OutputNo) != item.Text)
+					if( lop.OutputNo != item.Text)
 						return;
 					if( lop.parameterName == "Port")
 					{
@@ -902,8 +902,8 @@ namespace Lornevia.DataOutputManagement.Output
 			try
 			{
 				// AllowMultiselect is false in the designer, so at most one row is selected.
-				int index = this.glacialList1.Items.SelectedItems.Count;
-				if (index < 1)
+				int selectedCount = this.glacialList1.Items.SelectedItems.Count;
+				if (selectedCount < 1)
 				{
 					return;
 				}
