@@ -59,11 +59,11 @@ namespace Lornevia.DataOutputManagement.Output
             // Every stored parameter of this output sits under this prefix. For id "2" the port
             // path is "SounderOutputManager/DepthOutput/2/Port". The LAN setup dialog builds the
             // same prefix again, so the two must stay in step.
-            string temp = "SounderOutputManager/DepthOutput/" + this.outputId + "/";
-            this.paramSet.Add(this.selectedPort.Initialize(temp + "Port"));
-            this.paramSet.Add(this.selectedChannel.Initialize(temp + "ChannelID"));
-            this.paramSet.Add(this.selectedTelegram.Initialize(temp + "DepthTelegramFormat"));
-            this.paramSet.Add(this.talkerId.Initialize(temp + "TalkerID"));
+            string outputPath = "SounderOutputManager/DepthOutput/" + this.outputId + "/";
+            this.paramSet.Add(this.selectedPort.Initialize(outputPath + "Port"));
+            this.paramSet.Add(this.selectedChannel.Initialize(outputPath + "ChannelID"));
+            this.paramSet.Add(this.selectedTelegram.Initialize(outputPath + "DepthTelegramFormat"));
+            this.paramSet.Add(this.talkerId.Initialize(outputPath + "TalkerID"));
 
             // Handlers are attached after the proxies are registered and before the values are
             // polled or defaulted, so change events raised by those calls are handled.
@@ -442,31 +442,31 @@ namespace Lornevia.DataOutputManagement.Output
                 // The add is lock-free. Delegate.Combine makes a new delegate, and CompareExchange
                 // stores it only if the field still holds the handler read before. Otherwise the
                 // loop retries with the newer value, so concurrent adds are not lost.
-                PropertyChangedEventHandler propertyChangedHandler = this.propertyChanged;
-                PropertyChangedEventHandler handler2;
+                PropertyChangedEventHandler current = this.propertyChanged;
+                PropertyChangedEventHandler expected;
 
                 do
                 {
-                    handler2 = propertyChangedHandler;
-                    PropertyChangedEventHandler value2 = (PropertyChangedEventHandler)Delegate.Combine(handler2, value);
-                    propertyChangedHandler = System.Threading.Interlocked.CompareExchange(ref this.propertyChanged, value2, handler2);
+                    expected = current;
+                    PropertyChangedEventHandler combined = (PropertyChangedEventHandler)Delegate.Combine(expected, value);
+                    current = System.Threading.Interlocked.CompareExchange(ref this.propertyChanged, combined, expected);
                 }
-                while (propertyChangedHandler != handler2);
+                while (current != expected);
             }
 
             remove
             {
                 // Same retry pattern as add, so a concurrent add or remove is not overwritten.
-                PropertyChangedEventHandler propertyChangedHandler = this.propertyChanged;
-                PropertyChangedEventHandler handler2;
+                PropertyChangedEventHandler current = this.propertyChanged;
+                PropertyChangedEventHandler expected;
 
                 do
                 {
-                    handler2 = propertyChangedHandler;
-                    PropertyChangedEventHandler value2 = (PropertyChangedEventHandler)Delegate.Remove(handler2, value);
-                    propertyChangedHandler = System.Threading.Interlocked.CompareExchange(ref this.propertyChanged, value2, handler2);
+                    expected = current;
+                    PropertyChangedEventHandler remaining = (PropertyChangedEventHandler)Delegate.Remove(expected, value);
+                    current = System.Threading.Interlocked.CompareExchange(ref this.propertyChanged, remaining, expected);
                 }
-                while (propertyChangedHandler != handler2);
+                while (current != expected);
             }
         }
 

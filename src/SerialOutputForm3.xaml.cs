@@ -221,23 +221,23 @@ namespace Lornevia.DataOutputManagement.Output
         /// </summary>
         private string newId()
         {
-            bool flag = true;
+            bool idInUse = true;
 
             int i = 0;
-            while(flag)
+            while(idInUse)
             {
                 string id = "L" + i.ToString("D02");
-                flag = false;
+                idInUse = false;
 
                 foreach(PortOutputInfo item in CurrentOutputs)
                 {
                     if(id == item.OutputId)
                     {
-                        flag = true; //already in use, try again
+                        idInUse = true; //already in use, try again
                     }
                 }
 
-                if(flag == false)
+                if(idInUse == false)
                 {
                     return id;
                 }
