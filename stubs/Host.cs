@@ -73,13 +73,13 @@ namespace StandInHost
 		{
 			int whole;
 			double real;
-			bool flag;
+			bool boolean;
 			if (text.Length >= 2 && text.StartsWith("\"") && text.EndsWith("\""))
 				return text.Substring(1, text.Length - 2);
 			if (text.StartsWith("[") && text.EndsWith("]"))
 				return text.Substring(1, text.Length - 2).Split('|');
-			if (bool.TryParse(text, out flag))
-				return flag;
+			if (bool.TryParse(text, out boolean))
+				return boolean;
 			if (int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out whole))
 				return whole;
 			if (double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out real))
